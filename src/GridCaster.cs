@@ -71,20 +71,14 @@ namespace SeltaVel.GridCasts
 
             // Sorting only once after all parents keeps hits from different constructs in one
             // distance order before trimming to SurfacesToHit.
-            if (Hits.HitSomething)
-            {
-                Hits.Sort();
-            }
+            Hits.Sort();
             return Hits;
         }
 
         public TCollection OneConstruct(ICastableParent parent)
         {
             OneConstructInternal(parent);
-            if (Hits.HitSomething)
-            {
-                Hits.Sort();
-            }
+            Hits.Sort();
             return Hits;
         }
 
@@ -95,7 +89,7 @@ namespace SeltaVel.GridCasts
         private void OneConstructInternal(ICastableParent parent)
         {
             if (_intersection.CheckAligned(parent.AABB.m,
-                                              parent.AABB.M, Hits.Position, Hits.Direction, Hits.Range))
+                                              parent.AABB.M, Hits.Position, Hits.RelativeDirection, Hits.RelativeRange))
             {
                 _internal.GridCast<T>(Hits, parent);
 

@@ -204,8 +204,8 @@ namespace SeltaVel.GridCasts
                     previous.Into = BarrierCondition.Air;
                 }
                
-                // An exit reaching the end of the range means the ray ends inside material.
-                if (previous.DistanceToFreeSurface >= Range - tolerance)
+                // The deepest exit reaching the end of the range means the ray ends inside material.
+                if (prevMaxDist >= Range - tolerance)
                 {
                     FinalBarrierCondition = BarrierCondition.Solid;
                 }

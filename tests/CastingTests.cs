@@ -148,8 +148,16 @@ namespace SeltaVel.GridCasts.Tests
             hits.Setup(Vector3.zero, Vector3.forward, 50f, 10, false, Vector3.forward * 100f);
             float movingDistance = caster.AllConstructs(new[] { moving }).FirstHit.TotalLengthOfRay;
 
+            hits.FinishedWithForNow();
+            // Beyond the range, but closing in at the projectile's speed: met after half the way.
+            VoxelConstruct oncoming = new VoxelConstruct { Position = new Vector3(0f, 0f, 80f), Velocity = Vector3.forward * -100f };
+            oncoming.Add(new Vector3i(0, 0, 0));
+            hits.Setup(Vector3.zero, Vector3.forward, 50f, 10, false, Vector3.forward * 100f);
+            float oncomingDistance = caster.AllConstructs(new[] { oncoming }).FirstHit.TotalLengthOfRay;
+
             Assert.Equal(4.5f, stillDistance, 4);
             Assert.Equal(2 * stillDistance, movingDistance, 4);
+            Assert.Equal(39.75f, oncomingDistance, 4);
         }
 
         [Fact]
@@ -173,6 +181,13 @@ namespace SeltaVel.GridCasts.Tests
             Assert.Equal(BarrierCondition.Solid, hits.FinalBarrierCondition);
             Assert.False(far.InUse);
             Assert.True(near.InUse);
+
+            // A thin last hit inside a block that reaches past the range still ends in solid.
+            VoxelHitCollection nested = new VoxelHitCollection(Vector3.zero, Right, 6f, 2, false);
+            nested.AddHit(MadeHit(1f, 10));
+            nested.AddHit(MadeHit(2f, 0.5));
+            nested.Sort();
+            Assert.Equal(BarrierCondition.Solid, nested.FinalBarrierCondition);
         }
 
         [Fact]
@@ -200,6 +215,13 @@ namespace SeltaVel.GridCasts.Tests
 
             Assert.Contains("not finished with", captured.ToString());
             Assert.False(hits.HitSomething);
+
+            // A miss after a cast that ended in solid ends in air.
+            hits = Cast(RowWithGap(), new Vector3(-5f, 0f, 0f), 10, 5f);
+            Assert.Equal(BarrierCondition.Solid, hits.FinalBarrierCondition);
+            hits.FinishedWithForNow();
+            hits.Setup(new Vector3(-5f, 5f, 0f), Right, 20f, 10, false);
+            Assert.Equal(BarrierCondition.Air, new VoxelCaster(hits).OneConstruct(RowWithGap()).FinalBarrierCondition);
         }
 
         private class TurnedFrame : ITransformer

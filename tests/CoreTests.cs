@@ -49,6 +49,9 @@ namespace SeltaVel.GridCasts.Tests
 
             Assert.Equal(0, axis);
             Assert.Equal(0.3f, distance, 5);
+            // Drifted to just below the boundary at 1.5: the next edge is 2.5, a cell on.
+            Maths.MegaCalcTestingInterface(new Vector3(1.4999999f, 0f, 0f), new Vector3(1f, 0f, 0f), out distance);
+            Assert.Equal(1f, distance, 4);
             Assert.Throws<ArgumentException>(() => Maths.MegaCalcTestingInterface(Vector3.zero, new Vector3(2f, 0f, 0f), out _));
         }
 

@@ -182,15 +182,15 @@ namespace SeltaVel.GridCasts.Internals
         public static Vector3 MoveOffTheEdges(Vector3 p, Vector3 dir)
         {
             const float threshold = 0.00001f;
-            if (Math.Abs((p.x - 0.5) % 1) < threshold)
+            if (Math.Abs(Math.IEEERemainder(p.x - 0.5, 1)) < threshold)
             {
                 p.x += Math.Sign(dir.x) * 0.01f;
             }
-            if (Math.Abs((p.y - 0.5) % 1) < threshold)
+            if (Math.Abs(Math.IEEERemainder(p.y - 0.5, 1)) < threshold)
             {
                 p.y += Math.Sign(dir.y) * 0.01f;
             }
-            if (Math.Abs((p.z - 0.5) % 1) < threshold)
+            if (Math.Abs(Math.IEEERemainder(p.z - 0.5, 1)) < threshold)
             {
                 p.z += Math.Sign(dir.z) * 0.01f;
             }
