@@ -14,10 +14,10 @@ namespace SeltaVel.GridCasts.Internals
     {
         public void GridCast<T>(HitCollection<T> hits, ICastableEntity entity) where T : IHit
         {
-            Vector3 globalDirection = entity.SafeGlobalDirectionToLocalDirection(hits.Direction);
-            // The walk steps along the relative direction; the global direction and SpeedRatio
+            Vector3 gridRayDirection = entity.SafeGlobalDirectionToLocalDirection(hits.Direction);
+            // The walk steps along the relative direction; the grid ray direction and SpeedRatio
             // turn each step into real distance travelled.
-            Vector3 globalDirectionOfProjectileRelativeToConstruct = entity.SafeGlobalDirectionToLocalDirection(hits.RelativeDirection);
+            Vector3 relativeRayDirection = entity.SafeGlobalDirectionToLocalDirection(hits.RelativeDirection);
             Vector3 gridRayPosition = entity.SafeGlobalToLocal(hits.Position);
             Vector3 relativeRayPosition = gridRayPosition;
             IElement element = entity.GetElement((Vector3i)gridRayPosition);
@@ -25,7 +25,7 @@ namespace SeltaVel.GridCasts.Internals
             // only when the collection asks for it.
             if (element != null && !element.IsEmptyOrDead() && hits.CountStartingPoint)
             {
-                element.GenerateGridCastHits(hits, 0f, -globalDirection, relativeRayPosition, globalDirectionOfProjectileRelativeToConstruct, hits.SpeedRatio);
+                element.GenerateGridCastHits(hits, 0f, -gridRayDirection, relativeRayPosition, relativeRayDirection, hits.SpeedRatio);
             }
             Vector3 min = (Vector3)entity.GetMin();
             Vector3 max = (Vector3)entity.GetMax();
@@ -36,7 +36,7 @@ namespace SeltaVel.GridCasts.Internals
             float distanceTravelled = 0f;
             float relativeDistanceTravelled = 0f;
             if (hits.IntersectionCalculator.CheckAligned(aabbMin, aabbMax, gridRayPosition,
-                                                            globalDirectionOfProjectileRelativeToConstruct,
+                                                            relativeRayDirection,
                                                             hits.RelativeRange))
             {
                 
@@ -44,11 +44,11 @@ namespace SeltaVel.GridCasts.Internals
                 // the box gives zero range and no move.
                 if (hits.IntersectionCalculator.Range > 0f)
                 {
-                    // Relative distance is scaled by SpeedRatio for the global position, e.g. a 4
+                    // Relative distance is scaled by SpeedRatio for the grid position, e.g. a 4
                     // m relative move with ratio 0.5 is 2 m of real travel.
-                    Maths.Move(ref relativeRayPosition, globalDirectionOfProjectileRelativeToConstruct,
+                    Maths.Move(ref relativeRayPosition, relativeRayDirection,
                     hits.IntersectionCalculator.Range, ref relativeDistanceTravelled);
-                    Maths.Move(ref gridRayPosition, globalDirection,
+                    Maths.Move(ref gridRayPosition, gridRayDirection,
                     hits.IntersectionCalculator.Range * hits.SpeedRatio, ref distanceTravelled);
                 }
             }
@@ -56,20 +56,20 @@ namespace SeltaVel.GridCasts.Internals
             {
                 return;
             }
-            int iterations = Maths.CalcIterations(globalDirectionOfProjectileRelativeToConstruct, relativeRayPosition, aabbMin, aabbMax);
-            Vector3 roundedDirection = Maths.RoundVectorToHalfUnits(globalDirectionOfProjectileRelativeToConstruct);
-            Maths.GenVectors(ref _moves, globalDirectionOfProjectileRelativeToConstruct, 0.5f);
-            Maths.GenVectors(ref _normals, globalDirectionOfProjectileRelativeToConstruct, -1f);
+            int iterations = Maths.CalcIterations(relativeRayDirection, relativeRayPosition, aabbMin, aabbMax);
+            Vector3 roundedDirection = Maths.RoundVectorToHalfUnits(relativeRayDirection);
+            Maths.GenVectors(ref _moves, relativeRayDirection, 0.5f);
+            Maths.GenVectors(ref _normals, relativeRayDirection, -1f);
             // Only hits added since the last step get their outpoint reset, so earlier hits are
             // not trimmed again.
             int hContStart = 0;
             int hCount = hits.HitCount;
             for (int i = 0; i < iterations; i++)
             {
-                Vector3 v = Maths.MegaCalc(relativeRayPosition, globalDirectionOfProjectileRelativeToConstruct, roundedDirection);
+                Vector3 v = Maths.MegaCalc(relativeRayPosition, relativeRayDirection, roundedDirection);
                 int index = Maths.PickSmallestPositiveAboveThreshold(v, out var distanceToNextEdge);
-                Maths.Move(ref relativeRayPosition, globalDirectionOfProjectileRelativeToConstruct, distanceToNextEdge, ref relativeDistanceTravelled);
-                Maths.Move(ref gridRayPosition, globalDirection, distanceToNextEdge * hits.SpeedRatio, ref distanceTravelled);
+                Maths.Move(ref relativeRayPosition, relativeRayDirection, distanceToNextEdge, ref relativeDistanceTravelled);
+                Maths.Move(ref gridRayPosition, gridRayDirection, distanceToNextEdge * hits.SpeedRatio, ref distanceTravelled);
                 Vector3 nextCellPosition = relativeRayPosition + _moves[index];
                 element = entity.GetElement((Vector3i)nextCellPosition);
                 for (int hCont = hContStart; hCont < hits.HitCount; hCont++)
@@ -77,7 +77,7 @@ namespace SeltaVel.GridCasts.Internals
                     if (hits.SortedHits[hCont].PleaseResetTheLocalOutPoint != OutpointResetType.None)
                     {
                         hits.SortedHits[hCont].ResetLocalOutpoint(new Length(distanceToNextEdge * hits.SpeedRatio), gridRayPosition,
-                                                                  globalDirection);
+                                                                  gridRayDirection);
                     }
                 }
                 // Checked before new hits are added, so a hit from the final cell still gets its
@@ -90,7 +90,7 @@ namespace SeltaVel.GridCasts.Internals
                 
                 if (element != null && element.SomethingAlive())
                 {
-                    element.GenerateGridCastHits(hits, distanceTravelled, _normals[index], relativeRayPosition, globalDirectionOfProjectileRelativeToConstruct, hits.SpeedRatio);
+                    element.GenerateGridCastHits(hits, distanceTravelled, _normals[index], relativeRayPosition, relativeRayDirection, hits.SpeedRatio);
                 }
             }
         }
