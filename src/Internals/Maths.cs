@@ -63,8 +63,7 @@ namespace SeltaVel.GridCasts.Internals
             int ceil = Mathf.CeilToInt(Mathf.Min(distanceX, distanceY, distanceZ));
             // Each unit of travel crosses about |dx|+|dy|+|dz| boundaries; the extra 3 cover
             // rounding and the starting cell.
-            int result = AbsSum(rayGridDirection * ceil) + 3;
-            return result;
+            return AbsSum(rayGridDirection * ceil) + 3;
         }
 
         private static int AbsSum(Vector3 v)
@@ -159,8 +158,7 @@ namespace SeltaVel.GridCasts.Internals
                 throw new ArgumentException("The direction was not normalised");
             }
             Vector3 dCubes = MegaCalc(rayGridPosition, rayGridDirection, RoundVectorToHalfUnits(rayGridDirection));
-            int hit2 = PickSmallestPositiveAboveThreshold(dCubes, out distanceToNextEdge);
-            return hit2;
+            return PickSmallestPositiveAboveThreshold(dCubes, out distanceToNextEdge);
         }
 
         //rayGridDirectionRounded should be pre-calculated with RoundVectorToHalfUnits.
@@ -169,10 +167,9 @@ namespace SeltaVel.GridCasts.Internals
         {
             // Per axis: distance along the ray to the next half-unit boundary, e.g. x=0.2 with
             // dx=0.5 reaches 0.5 after 0.6 units.
-            Vector3 dCubes = DivideByElements(
-                                              SeltaVel.Core.Help.Vectors.Round(MoveOffTheEdges(rayGridPosition, rayGridDirectionRounded))
-                                              + rayGridDirectionRounded - rayGridPosition, rayGridDirection);
-            return dCubes;
+            return DivideByElements(
+                                    SeltaVel.Core.Help.Vectors.Round(MoveOffTheEdges(rayGridPosition, rayGridDirectionRounded))
+                                    + rayGridDirectionRounded - rayGridPosition, rayGridDirection);
         }
 
         /// <summary>
