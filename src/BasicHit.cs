@@ -16,7 +16,7 @@ namespace SeltaVel.GridCasts
 
         public bool InUse = false;
 
-        public Vector3 LocalNormal { get; set; } = new Vector3(0, 1f, 0);
+        public Vector3 LocalNormal { get; set; } = Vector3.up;
 
         public Vector3 LocalNormalOutHole = Vector3.forward;
 

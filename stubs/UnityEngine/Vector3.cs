@@ -21,6 +21,7 @@ namespace UnityEngine
         }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
+        public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
 
         /// <summary>
